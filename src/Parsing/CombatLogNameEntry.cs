@@ -1,0 +1,9 @@
+namespace StoCombatLogHUD.Parsing
+{
+    public class CombatLogNameEntry
+    {
+        public string DisplayName { get; set; }
+
+        public string InternalName { get; set; }
+    }
+}
