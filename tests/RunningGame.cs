@@ -67,13 +67,13 @@ namespace StoCombatLogHUD.Tests
 
         internal static RunningGame Start(string combatLogPath)
         {
-            WriteConfiguration(combatLogPath);
+            WriteConfiguration(new XElement("CombatLogPath", combatLogPath));
             return new RunningGame();
         }
 
-        internal static void WriteConfiguration(string combatLogPath)
+        internal static void WriteConfiguration(params XElement[] settings)
         {
-            new XElement("Configuration", new XElement("CombatLogPath", combatLogPath)).Save("Content/Configuration.xml");
+            new XElement("Configuration", settings).Save("Content/Configuration.xml");
         }
 
         internal T OnLoop<T>(Func<T> func)

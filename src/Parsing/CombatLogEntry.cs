@@ -17,9 +17,10 @@ namespace StoCombatLogHUD.Parsing
         public enum CombatFlags
         {
             /// <summary>
-            /// Any is the value for a plain entry; ToString writes an empty flag field for it.
+            /// Any is the value for a plain entry; ToString writes an empty flag field for it. It
+            /// has no bit of its own, so every entry matches HasFlag(Any).
             /// </summary>
-            Any = 1,
+            Any = 0,
             Miss = 2,
             Immune = 4,
             Critical = 8,

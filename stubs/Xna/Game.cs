@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using ButtonState = Microsoft.Xna.Framework.Input.ButtonState;
 
 namespace Microsoft.Xna.Framework
 {
@@ -188,17 +187,23 @@ namespace Microsoft.Xna.Framework
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
-            Mouse.SetState(e.X, e.Y, Mouse.GetState().LeftButton);
+            Mouse.Move(e.X, e.Y);
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            Mouse.SetState(e.X, e.Y, e.Button == MouseButtons.Left ? ButtonState.Pressed : Mouse.GetState().LeftButton);
+            if (e.Button == MouseButtons.Left)
+            {
+                Mouse.Press(e.X, e.Y);
+            }
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
-            Mouse.SetState(e.X, e.Y, e.Button == MouseButtons.Left ? ButtonState.Released : Mouse.GetState().LeftButton);
+            if (e.Button == MouseButtons.Left)
+            {
+                Mouse.Release(e.X, e.Y);
+            }
         }
     }
 }
