@@ -115,36 +115,38 @@ namespace StoCombatLogHUD.Tests
         }
 
         /// <summary>
-        /// Answers the open or save dialog with a file name, or cancels it when the name is null;
-        /// then answers an overwrite question with Yes.
+        /// Answers the open or save dialog with a file name, or cancels it when the name is null.
         /// </summary>
-        internal void AnswerFileDialog(string fileName)
+        internal Form AnswerFileDialog(string fileName)
         {
-            var overwrites = File.Exists(fileName);
-            var dialog = WaitForDialog(null);
-            OnLoop(() =>
+            return AnswerDialog(null, controls =>
             {
-                var controls = AllControls(dialog).ToArray();
-                if (fileName == null)
+                if (fileName != null)
                 {
-                    controls.OfType<System.Windows.Forms.Button>().Single(button => button.Text == "Cancel").PerformClick();
-                    return true;
+                    controls.OfType<ComboBox>().Single(box => box.GetType() == typeof(ComboBox) && box.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
                 }
 
-                controls.OfType<ComboBox>().Single(box => box.GetType() == typeof(ComboBox) && box.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
-                controls.OfType<System.Windows.Forms.Button>().Single(button => new[] { "Open", "Save" }.Contains(button.Text.Replace("&", string.Empty))).PerformClick();
-                return true;
+                return fileName == null ? "Cancel" : controls.OfType<System.Windows.Forms.Button>().Select(button => button.Text).Single(text => text.Contains("Open") || text.Contains("Save"));
+            });
+        }
+
+        /// <summary>
+        /// Presses a button of the dialog that opens after <paramref name="previous"/>.
+        /// </summary>
+        internal Form AnswerDialog(Form previous, Func<Control[], string> buttonText)
+        {
+            Form dialog = null;
+            WaitFor(() => (dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form != game.Window.Form && form != previous && form.Visible)) != null, "a dialog");
+            var pressed = OnLoop(() =>
+            {
+                var controls = AllControls(dialog).ToArray();
+                var text = buttonText(controls);
+                return controls.OfType<System.Windows.Forms.Button>().Single(button => button.Text == text);
             });
 
-            if (overwrites)
-            {
-                var question = WaitForDialog(dialog);
-                OnLoop(() =>
-                {
-                    AllControls(question).OfType<System.Windows.Forms.Button>().Single(button => button.Text.Replace("&", string.Empty) == "Yes").PerformClick();
-                    return true;
-                });
-            }
+            // Pressed without waiting, since the press may open another modal dialog.
+            game.Window.Form.BeginInvoke(new Action(pressed.PerformClick));
+            return dialog;
         }
 
         internal void WaitForExit()
@@ -191,23 +193,13 @@ namespace StoCombatLogHUD.Tests
             return control.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(AllControls(child)));
         }
 
-        private IEnumerable<Form> Dialogs()
-        {
-            return Application.OpenForms.Cast<Form>().Where(form => form != game.Window.Form && form.Visible);
-        }
-
-        private Form WaitForDialog(Form previous)
-        {
-            Form dialog = null;
-            WaitFor(() => (dialog = Dialogs().LastOrDefault(form => form != previous)) != null, "a dialog");
-            return dialog;
-        }
-
         /// <summary>
-        /// Presses and releases the left button over a point of the window, a frame apart.
+        /// Moves the pointer over a point of the window, then presses and releases the left button
+        /// there, a frame apart.
         /// </summary>
         private void ClickAt(int x, int y)
         {
+            OnLoop(() => Cursor.Position = game.Window.Form.PointToScreen(new System.Drawing.Point(x, y)));
             foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
             {
                 var method = typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic);
