@@ -106,22 +106,13 @@ namespace NuclearWinter.UI
     }
 
     /// <summary>
-    /// Padding on the four sides of a box.
+    /// Padding on the four sides of a box; only tooltips use it, and they stay plain.
     /// </summary>
     public struct Box
     {
         public Box(int all)
         {
-            Top = Right = Bottom = Left = all;
         }
-
-        internal int Top { get; }
-
-        internal int Right { get; }
-
-        internal int Bottom { get; }
-
-        internal int Left { get; }
     }
 
     public class UIFont
