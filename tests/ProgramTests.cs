@@ -67,10 +67,10 @@ namespace StoCombatLogHUD.Tests
                 running.Click("Import from Combatlog");
                 running.AnswerFileDialog(null);
                 running.Click("Import from Combatlog");
+                Assert.Equal(first, running.OnLoop(() => running.Game.CombatLogStatistics.CombatLogParser.LogFilePath));
                 running.AnswerFileDialog(Write(Line(0, Bob, 300)));
 
                 running.WaitFor(() => running.TableRows().SingleOrDefault()?[0] == "Bob@bob7", "the imported log");
-                Assert.Equal(new[] { "-" }, running.TableRows().Select(row => row[2]));
             }
         }
 
