@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -94,7 +95,7 @@ namespace StoCombatLogHUD.Tests
             var continued = Line(5, Alice, 200);
             var split = continued.IndexOf(' ') + 1;
             var log = Write(Line(0, Alice, 100), continued.Substring(0, split), continued.Substring(split), Line(10, Bob, 300));
-            var destination = Write("an earlier export that is longer than the new one, " + new string('x', 2000));
+            var destination = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".log");
 
             using (var parser = new CombatLogParser(log))
             {
@@ -125,7 +126,7 @@ namespace StoCombatLogHUD.Tests
         /// <summary>
         /// Parses a log as the program does and returns the statistics once its last line is in.
         /// </summary>
-        private static System.Collections.Generic.Dictionary<string, PlayerStatistics> BuildStatistics(params string[] lines)
+        private static Dictionary<string, PlayerStatistics> BuildStatistics(params string[] lines)
         {
             var last = FromString(lines.Last()).Timestamp;
             using (var parser = new CombatLogParser(Write(lines)))

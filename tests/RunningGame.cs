@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
-using Microsoft.Xna.Framework;
 using NuclearWinter.UI;
 using Xunit;
 using Button = NuclearWinter.UI.Button;

@@ -2,7 +2,6 @@
 // (NuclearWinter.UI), which no registry serves. Tooltips and focus stay plain.
 using System;
 using System.Drawing;
-using Microsoft.Xna.Framework.Graphics;
 using Color = Microsoft.Xna.Framework.Color;
 using Rectangle = Microsoft.Xna.Framework.Rectangle;
 

@@ -3,7 +3,6 @@
 // when they are drawn.
 using System.Drawing;
 using System.Drawing.Text;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace NuclearWinter.UI
