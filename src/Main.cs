@@ -150,12 +150,12 @@ namespace StoCombatLogHUD
                     return;
                 }
 
-                // Statistics are created before parsing begins so they exist before any entries
-                // are produced.
+                // Statistics and handlers are in place before parsing begins so no entry or
+                // error is produced before they can receive it.
                 CombatLogStatistics = new CombatLogStatistics(combatLogParser);
-                combatLogParser.BeginParse();
                 combatLogParser.CombatLogEntriesChanged += OnCombatLogChanged;
                 combatLogParser.ExceptionOccured += OnException;
+                combatLogParser.BeginParse();
             });
         }
 

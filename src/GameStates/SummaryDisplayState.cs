@@ -383,15 +383,17 @@ namespace StoCombatLogHUD.GameStates
 
     private static string GetFileNameFromUserInput(bool isSaveOperation)
     {
-      // The dialog is modal and blocks the game loop until it closes. The dialog is not disposed.
-      System.Windows.Forms.FileDialog fileDialog = isSaveOperation ? (System.Windows.Forms.FileDialog)new System.Windows.Forms.SaveFileDialog() : new System.Windows.Forms.OpenFileDialog();
-      fileDialog.DefaultExt = ".log";
-      // FilterIndex is 1-based. With a single filter, 0 and 1 both select "*.log".
-      fileDialog.FilterIndex = 0;
-      fileDialog.Filter = "Log Files (*.log)|*.log";
+      // The dialog is modal and blocks the game loop until it closes, and is disposed after.
+      using (System.Windows.Forms.FileDialog fileDialog = isSaveOperation ? (System.Windows.Forms.FileDialog)new System.Windows.Forms.SaveFileDialog() : new System.Windows.Forms.OpenFileDialog())
+      {
+        fileDialog.DefaultExt = ".log";
+        // FilterIndex is 1-based. With a single filter, 0 and 1 both select "*.log".
+        fileDialog.FilterIndex = 0;
+        fileDialog.Filter = "Log Files (*.log)|*.log";
 
-      var result = fileDialog.ShowDialog();
-      return result == System.Windows.Forms.DialogResult.OK ? fileDialog.FileName : null;
+        var result = fileDialog.ShowDialog();
+        return result == System.Windows.Forms.DialogResult.OK ? fileDialog.FileName : null;
+      }
     }
 
     /// <summary>

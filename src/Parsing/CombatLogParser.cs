@@ -113,6 +113,11 @@ namespace StoCombatLogHUD.Parsing
                     // parsing.
                     nextLine = PerformWorkArounds(nextLine, ref cachedLine); // Needed due to a power customization buggy parsing bug.
 
+                    if (string.IsNullOrEmpty(nextLine))
+                    {
+                        continue;
+                    }
+
                     var entry = ParseEntry(nextLine);
 
                     if (entry != null && entry.Timestamp >= startTimeStamp)
