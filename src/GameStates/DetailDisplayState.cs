@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using NuclearWinter.GameFlow;
 using NuclearWinter.UI;
-using StoCombatLogHUD.GameStates;
 using StoCombatLogHUD.Parsing;
 using StoCombatLogHUD.Statistics.StatisticsEntries;
 using StoCombatLogHUD.Toolkit;

@@ -1,5 +1,3 @@
-using NuclearWinter.GameFlow;
-
 namespace StoCombatLogHUD.GameStates
 {
     /// <summary>

@@ -1,21 +1,15 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using GameHelpers = StoCombatLogHUD.Toolkit.GameHelpers;
-using StoCombatLogHUD.Parsing;
-using StoCombatLogHUD.Statistics;
 using StoCombatLogHUD.Toolkit;
 using StoCombatLogHUD.Toolkit.ExtensionMethods;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
 using NuclearWinter.GameFlow;
 using NuclearWinter.UI;
 
 namespace StoCombatLogHUD.GameStates
 {
-  public class
-    SummaryDisplayState : GameStateFadeTransition<Main>
+  public class SummaryDisplayState : GameStateFadeTransition<Main>
   {
     private readonly object combatLogLockObject = new object();
     private bool combatLogChanged;

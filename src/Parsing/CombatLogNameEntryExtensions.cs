@@ -1,5 +1,3 @@
-using StoCombatLogHUD.Parsing;
-using System;
 using System.Linq;
 
 namespace StoCombatLogHUD.Parsing

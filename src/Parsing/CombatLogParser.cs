@@ -55,7 +55,7 @@ namespace StoCombatLogHUD.Parsing
             // start before the game writes its first line; any other missing path throws below.
             if (GameHelpers.IsValidStarTrekOnlineLogDirectory(LogFilePath) && !File.Exists(LogFilePath))
             {
-                using (File.Create(LogFilePath)) { };
+                using (File.Create(LogFilePath)) { }
             }
 
             if (!File.Exists(LogFilePath))

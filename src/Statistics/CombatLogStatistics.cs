@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using StoCombatLogHUD.Parsing;
-using StoCombatLogHUD.Statistics.StatisticsEntries;
 
 namespace StoCombatLogHUD.Statistics
 {

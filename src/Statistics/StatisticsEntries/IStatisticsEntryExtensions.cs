@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Concurrent;
-using System.Linq;
 using StoCombatLogHUD.Parsing;
 
 namespace StoCombatLogHUD.Statistics.StatisticsEntries
