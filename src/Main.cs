@@ -49,7 +49,7 @@ namespace StoCombatLogHUD
             IsFixedTimeStep = true;
             // 10,000,000 ticks per second divided by 30 gives 333,333 ticks, about 33.3 ms per
             // frame.
-            TargetElapsedTime = TimeSpan.FromTicks(10000000 / TargetFramesPerSecond);
+            TargetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / TargetFramesPerSecond);
         }
 
         protected override void Initialize()

@@ -9,7 +9,7 @@ namespace StoCombatLogHUD
         /// Wrapped so any exception escaping the game loop ends up in a message box instead of an
         /// unhandled crash.
         /// </summary>
-        private static readonly Action Action = () =>
+        private static readonly Action RunGame = () =>
         {
             using (var game = new Main())
             {
@@ -20,7 +20,7 @@ namespace StoCombatLogHUD
         [STAThread]
         private static void Main()
         {
-            HandleAllExceptions(Action);
+            HandleAllExceptions(RunGame);
         }
 
         private static void HandleAllExceptions(Action action)
