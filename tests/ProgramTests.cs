@@ -9,7 +9,7 @@ using static StoCombatLogHUD.Tests.CombatLog;
 namespace StoCombatLogHUD.Tests
 {
     /// <summary>
-    /// The program's jobs, run as a user runs them: Main on the engine's loop, clicks on its window.
+    /// The program's features, used as a user uses them: Main on the engine's loop, clicks on its window.
     /// </summary>
     public class ProgramTests
     {

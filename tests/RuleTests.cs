@@ -17,8 +17,8 @@ using static StoCombatLogHUD.Tests.CombatLog;
 namespace StoCombatLogHUD.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: parsing, names, classification, statistics, formatting and
-    /// configuration.
+    /// The rules the program's features rest on: parsing, names, classification, statistics,
+    /// formatting and configuration.
     /// </summary>
     public class RuleTests
     {
